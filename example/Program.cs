@@ -90,7 +90,12 @@ namespace Example
 			Console.WriteLine(plugin.Name + " " + plugin.Text + " " + plugin.Description + " " + plugin.Version + " IsEnable=" + plugin.IsEnable + " " + plugin.CommunicationUrl);
 			bool result = plugin.Logon(ref info);
 			Console.WriteLine("Logon: " + result + " " + info);
-			if (result && args.Length > 2)
+			if (!result)
+			{
+				plugin.Dispose();
+				return;
+			}
+			if (args.Length > 2)
 			{
 				result = plugin.chgPWD(null, args[2], args[1], ref info);
 				Console.WriteLine("chgPWD: " + result + " " + info);
