@@ -549,11 +549,11 @@ namespace GoldOutPlugin
 					InterFace.TopLevel= false;
 					myLoginedForm = mainForm;
 				}
-				catch(Exception)
+				catch(Exception ex)
 				{
-					// If construction fails, myLoginedForm keeps its previous value, so the caller
-					// gets null or the disposed form.
-					info = "";
+					// If construction fails, the caller gets null and the error.
+					myLoginedForm = null;
+					info = ex.Message;
 				}
 			}
 			return myLoginedForm;
@@ -565,6 +565,7 @@ namespace GoldOutPlugin
 		    // This is the working area of the screen holding the temporary form, which excludes
 		    // areas such as the taskbar.
 		    System.Drawing.Rectangle r = System.Windows.Forms.Screen.GetWorkingArea(f);
+			f.Dispose();
 			int width = r.Width;
 			int hight = r.Height;
 			ScreenSize s = new ScreenSize();
@@ -615,10 +616,6 @@ namespace GoldOutPlugin
 		/// </summary>
 		public void Dispose()
 		{
-			if( tradeLibrary != null )
-			{
-				tradeLibrary.Dispose();
-			}
 			if( myPreLoginForm != null && !myPreLoginForm.IsDisposed )
 			{
 				((GoldOutApp.GoldOutForm)myLoginedForm).CloseMainForm();
@@ -637,6 +634,10 @@ namespace GoldOutPlugin
                     Logger.wirte( MsgType.Error , myText + "注销用户时发生错误，错误信息：" + info1 );
                 }
             }
+			if( tradeLibrary != null )
+			{
+				tradeLibrary.Dispose();
+			}
 		}
 
 		public bool AgencyLogon( ref string info )

@@ -85,10 +85,11 @@ namespace HttpTrade.Zenvovel.ISSUE.Lib
 		}
 
 		/// <summary>
-		/// 每次调用单独建立连接，没有需要释放的资源
+		/// 释放通讯对象，之后的调用失败
 		/// </summary>
 		public void Dispose()
 		{
+			myUri = null;
 		}
 
 		private T Post<T>(string call, object request) where T : new()
