@@ -566,11 +566,9 @@ namespace GoldOutPlugin
 		    // areas such as the taskbar.
 		    System.Drawing.Rectangle r = System.Windows.Forms.Screen.GetWorkingArea(f);
 			f.Dispose();
-			int width = r.Width;
-			int hight = r.Height;
 			ScreenSize s = new ScreenSize();
-			s.width = width;
-			s.hight = hight;
+			s.width = r.Width;
+			s.hight = r.Height;
 			
 
 			return s;
@@ -596,9 +594,7 @@ namespace GoldOutPlugin
 
 		private void setScreenSize()
 		{
-			ScreenSize s = new ScreenSize();
-			s = getScreenSize();
-			setSize(s);
+			setSize(getScreenSize());
 		}
 
 
